@@ -161,9 +161,8 @@ namespace _ixtaroFactory.Manager
                         {
                             FinallyASlide(100090, new EventArgs());
                         }
-                        // Picks the entry transition from EffectArray. Next's upper bound is
-                        // exclusive.
-                        PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0,9)];
+                        // Picks the entry transition from any of EffectArray's ten entries.
+                        PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0,10)];
                         sTranslate.EntryEffect = effect;
 
                         if (FinallyASlide != null)
@@ -343,7 +342,7 @@ namespace _ixtaroFactory.Manager
                     {
                         FinallyASlide(100090, new EventArgs());
                     }
-                    PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0, 9)];
+                    PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0, 10)];
                     sTranslate.EntryEffect = effect;
 
                     if (FinallyASlide != null)
