@@ -59,8 +59,7 @@ public class CreatePPTTests
         ppt.ShowPresentation(new[] { Draw(640, 480), Draw(1280, 960) }, output);
 
         Assert.Equal(new[] { "180,135 360x270", "0,0 720x540" }, Geometry(output));
-        Assert.All(Lines(output, "transition"), t => Assert.Equal(new[] { "msoTrue", "3" }, t.Skip(1).Take(2)));
-        Assert.Equal(2, Lines(output, "transition").Length);
+        Assert.Equal(new[] { "msoTrue 3", "msoTrue 3" }, Lines(output, "transition").Select(t => t[1] + " " + t[2]));
         Assert.Equal(Steps.Concat(new[] { 0 }).Concat(Steps).Concat(new[] { 1 }), raised);
         Assert.True(ppt.finish);
     }
