@@ -52,6 +52,8 @@ namespace _ixtaroFactory.Manager
         {
            
          
+                PowerPoint.Application oPPT = null;
+                _Presentation pop = null;
 
                 try
                 {
@@ -63,7 +65,7 @@ namespace _ixtaroFactory.Manager
                     string TemplateName = m_Template;
 
 
-                    PowerPoint.Application oPPT = new PowerPoint.ApplicationClass();
+                    oPPT = new PowerPoint.ApplicationClass();
 
                     oPPT.Visible = MsoTriState.msoCTrue;
                     oPPT.WindowState = PpWindowState.ppWindowMinimized;
@@ -75,7 +77,7 @@ namespace _ixtaroFactory.Manager
                     // The template is opened without a window (last argument). The new slides are
                     // added to it and then saved under outputpath, so the template file itself is
                     // left unchanged.
-                    _Presentation pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
+                    pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
 
 
                     Slides slidesObj = pop.Slides;
@@ -193,6 +195,10 @@ namespace _ixtaroFactory.Manager
                 }
                 catch (Exception ex)
                 {
+                    // A failed run closes the presentation and quits PowerPoint before rethrowing,
+                    // so no hidden PowerPoint is left running.
+                    if (pop != null) pop.Close();
+                    if (oPPT != null) oPPT.Quit();
                     throw ex;
                     
                 }
@@ -222,7 +228,9 @@ namespace _ixtaroFactory.Manager
         {
 
 
-
+            PowerPoint.Application oPPT = null;
+            _Presentation pop = null;
+            Image imgafterCompress = null;
             try
             {
                 if (IsClose)
@@ -233,7 +241,7 @@ namespace _ixtaroFactory.Manager
                 string TemplateName = m_Template;
 
 
-                PowerPoint.Application oPPT = new PowerPoint.ApplicationClass();
+                oPPT = new PowerPoint.ApplicationClass();
 
                 oPPT.Visible = MsoTriState.msoCTrue;
                 oPPT.WindowState = PpWindowState.ppWindowMinimized;
@@ -242,7 +250,7 @@ namespace _ixtaroFactory.Manager
 
 
                 Presentations pres = oPPT.Presentations;
-                _Presentation pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
+                pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
 
 
                 Slides slidesObj = pop.Slides;
@@ -286,7 +294,6 @@ namespace _ixtaroFactory.Manager
 
                     #region 绝对比例  V1.2
                     Image img;
-                    Image imgafterCompress;
                     float originalwidth;
                     float originalHight;
                     float originalLeft;
@@ -371,6 +378,10 @@ namespace _ixtaroFactory.Manager
             }
             catch (Exception ex)
             {
+                // As in ShowPresentation; the reduced image of the failed picture is freed too.
+                if (imgafterCompress != null) imgafterCompress.Dispose();
+                if (pop != null) pop.Close();
+                if (oPPT != null) oPPT.Quit();
                 throw ex;
 
             }

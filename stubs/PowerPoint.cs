@@ -6,6 +6,8 @@ using System.IO;
 using System.Text;
 using Office;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("tests")]
+
 namespace Office
 {
     public enum MsoTriState { msoFalse, msoTrue, msoCTrue }
@@ -30,9 +32,18 @@ namespace PowerPoint
         public MsoTriState ShowWindowsInTaskbar { get; set; }
         public Presentations Presentations { get; } = new Presentations();
 
+        // The instances started and not yet quit, as PowerPoint processes would be.
+        internal static readonly List<Application> Running = new List<Application>();
+
+        public Application()
+        {
+            Running.Add(this);
+        }
+
         public void Quit()
         {
             foreach (_Presentation p in Presentations.Opened.ToArray()) p.Close();
+            Running.Remove(this);
         }
     }
 

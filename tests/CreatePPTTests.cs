@@ -84,12 +84,18 @@ public class CreatePPTTests
     }
 
     [Fact]
-    public void AMissingTemplateThrowsAndStillFinishes()
+    public void AFailedRunThrowsQuitsPowerPointAndStillFinishes()
     {
         CreatePPT ppt = new CreatePPT { PPt_Template = Path.Combine(Dir, "missing.pot") };
 
         Assert.Throws<FileNotFoundException>(() => ppt.ShowPresentation(new[] { Draw(640, 480) }, Output()));
         Assert.True(ppt.finish);
+
+        // The second picture can't be read, once PowerPoint runs and a slide is added.
+        string[] images = { Draw(640, 480), Path.Combine(Dir, "missing.png") };
+        Assert.Throws<FileNotFoundException>(() => NewShow().ShowPresentation(images, Output()));
+        Assert.Throws<FileNotFoundException>(() => NewShow().ShowPresentationZip(images, Output()));
+        Assert.Empty(PowerPoint.Application.Running);
     }
 
     [Fact]
