@@ -155,9 +155,9 @@ namespace _ixtaroFactory.Manager
                         // The transition is set through a one-slide range for the slide just
                         // added.
                         SlideRange s1 = slidesObj.Range(i + 1);
-                        SlideShowTransition sTranslate = s1.SlideShowTransition;
-                        sTranslate.AdvanceOnTime = MsoTriState.msoTrue;
-                        sTranslate.AdvanceTime = 3;
+                        SlideShowTransition transition = s1.SlideShowTransition;
+                        transition.AdvanceOnTime = MsoTriState.msoTrue;
+                        transition.AdvanceTime = 3;
 
                         if (FinallyASlide != null)
                         {
@@ -165,7 +165,7 @@ namespace _ixtaroFactory.Manager
                         }
                         // Picks the entry transition from any of EffectArray's ten entries.
                         PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0,10)];
-                        sTranslate.EntryEffect = effect;
+                        transition.EntryEffect = effect;
 
                         if (FinallyASlide != null)
                         {
@@ -258,7 +258,7 @@ namespace _ixtaroFactory.Manager
 
                 _Slide slideObj ;
                 PowerPoint.TextRange titleRange ;
-                SlideShowTransition sTranslate ;
+                SlideShowTransition transition ;
                 SlideRange s1 ;
 
                 // A fixed temp folder is wiped and recreated on every call. Two runs at once would
@@ -341,16 +341,16 @@ namespace _ixtaroFactory.Manager
                     imgafterCompress.Dispose();
 
                     s1= slidesObj.Range(i + 1);
-                    sTranslate  = s1.SlideShowTransition;
-                    sTranslate.AdvanceOnTime = MsoTriState.msoTrue;
-                    sTranslate.AdvanceTime = 3;
+                    transition  = s1.SlideShowTransition;
+                    transition.AdvanceOnTime = MsoTriState.msoTrue;
+                    transition.AdvanceTime = 3;
 
                     if (FinallyASlide != null)
                     {
                         FinallyASlide(100090, new EventArgs());
                     }
                     PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0, 10)];
-                    sTranslate.EntryEffect = effect;
+                    transition.EntryEffect = effect;
 
                     if (FinallyASlide != null)
                     {
