@@ -62,7 +62,6 @@ namespace _ixtaroFactory.Manager
                         finish = true;
                         return;
                     }
-                    string TemplateName = m_Template;
 
 
                     oPPT = new PowerPoint.ApplicationClass();
@@ -77,7 +76,7 @@ namespace _ixtaroFactory.Manager
                     // The template is opened without a window (last argument). The new slides are
                     // added to it and then saved under outputpath, so the template file itself is
                     // left unchanged.
-                    pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
+                    pop = pres.Open(m_Template, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
 
 
                     Slides slidesObj = pop.Slides;
@@ -154,8 +153,7 @@ namespace _ixtaroFactory.Manager
 
                         // The transition is set through a one-slide range for the slide just
                         // added.
-                        SlideRange s1 = slidesObj.Range(i + 1);
-                        SlideShowTransition transition = s1.SlideShowTransition;
+                        SlideShowTransition transition = slidesObj.Range(i + 1).SlideShowTransition;
                         transition.AdvanceOnTime = MsoTriState.msoTrue;
                         transition.AdvanceTime = 3;
 
@@ -164,8 +162,7 @@ namespace _ixtaroFactory.Manager
                             FinallyASlide(100090, new EventArgs());
                         }
                         // Picks the entry transition from any of EffectArray's ten entries.
-                        PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0,10)];
-                        transition.EntryEffect = effect;
+                        transition.EntryEffect = EffectArray[MyEffectRandom.Next(0,10)];
 
                         if (FinallyASlide != null)
                         {
@@ -238,7 +235,6 @@ namespace _ixtaroFactory.Manager
                     finish = true;
                     return;
                 }
-                string TemplateName = m_Template;
 
 
                 oPPT = new PowerPoint.ApplicationClass();
@@ -250,7 +246,7 @@ namespace _ixtaroFactory.Manager
 
 
                 Presentations pres = oPPT.Presentations;
-                pop = (_Presentation)pres.Open(TemplateName, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
+                pop = pres.Open(m_Template, Office.MsoTriState.msoFalse, Office.MsoTriState.msoTrue, Office.MsoTriState.msoTrue);
 
 
                 Slides slidesObj = pop.Slides;
@@ -259,7 +255,6 @@ namespace _ixtaroFactory.Manager
                 _Slide slideObj ;
                 PowerPoint.TextRange titleRange ;
                 SlideShowTransition transition ;
-                SlideRange s1 ;
 
                 // A fixed temp folder is wiped and recreated on every call. Two runs at once would
                 // delete each other's files.
@@ -340,8 +335,7 @@ namespace _ixtaroFactory.Manager
                     // Disposed only after AddPicture has read the saved JPEG from disk.
                     imgafterCompress.Dispose();
 
-                    s1= slidesObj.Range(i + 1);
-                    transition  = s1.SlideShowTransition;
+                    transition  = slidesObj.Range(i + 1).SlideShowTransition;
                     transition.AdvanceOnTime = MsoTriState.msoTrue;
                     transition.AdvanceTime = 3;
 
@@ -349,8 +343,7 @@ namespace _ixtaroFactory.Manager
                     {
                         FinallyASlide(100090, new EventArgs());
                     }
-                    PpEntryEffect effect = EffectArray[MyEffectRandom.Next(0, 10)];
-                    transition.EntryEffect = effect;
+                    transition.EntryEffect = EffectArray[MyEffectRandom.Next(0, 10)];
 
                     if (FinallyASlide != null)
                     {
