@@ -161,8 +161,8 @@ namespace _ixtaroFactory.Manager
                         {
                             FinallyASlide(100090, new EventArgs());
                         }
-                        // Picks the entry transition from any of EffectArray's ten entries.
-                        transition.EntryEffect = EffectArray[MyEffectRandom.Next(0,10)];
+                        // Picks the entry transition from any of EffectArray's entries.
+                        transition.EntryEffect = EffectArray[MyEffectRandom.Next(0, EffectArray.Length)];
 
                         if (FinallyASlide != null)
                         {
@@ -343,7 +343,7 @@ namespace _ixtaroFactory.Manager
                     {
                         FinallyASlide(100090, new EventArgs());
                     }
-                    transition.EntryEffect = EffectArray[MyEffectRandom.Next(0, 10)];
+                    transition.EntryEffect = EffectArray[MyEffectRandom.Next(0, EffectArray.Length)];
 
                     if (FinallyASlide != null)
                     {
